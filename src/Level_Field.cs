@@ -298,9 +298,9 @@ public class Level_Field : MonoBehaviour
             {
                 Vector3 pos = mini.transform.position;
 
-                // "pos.y - 2 <= 0" stops a tile whose y is at or below 2. Because locking
-                // truncates y, a piece resting here settles into row 1 or 2.
-                if (pos.y - 2 <= 0)
+                // "pos.y - 2 < 0" stops a tile whose y is below 2. Because locking truncates y,
+                // a piece resting here settles on row 1, the floor of the fall checks.
+                if (pos.y - 2 < 0)
                 {
                     status = false;
                 }
@@ -333,9 +333,8 @@ public class Level_Field : MonoBehaviour
             if (mini != null)
             {
                 Vector3 pos = mini.transform.position;
-                // Gravity moves only 0.01 per tick, so a piece creeps between rows until the down
-                // check fails. Locking then truncates y.
-                mini.transform.position = new Vector3(pos.x, pos.y - 0.01f , pos.z);
+                // A whole row per tick: the fall checks search positions exactly.
+                mini.transform.position = new Vector3(pos.x, pos.y - 1 , pos.z);
             }
         }
     }
@@ -588,8 +587,8 @@ public class Level_Field : MonoBehaviour
             MiniBlock miniblock = miniBlocks[i];
             Vector3 miniblock_Pos = miniblock.transform.position;
 
-            // Finds 2x2 groups that share a blockId and have two empty cells beneath, then nudges
-            // them down 0.01. Tiles at row 1 are already on the floor.
+            // Finds 2x2 groups that share a blockId and have two empty cells beneath, then moves
+            // them down a row. Tiles at row 1 are already on the floor.
             if (miniblock_Pos.y != 1)
             {
                 MiniBlock miniblock_0 = SearchMini(miniblock_Pos.x + 1, miniblock_Pos.y);
