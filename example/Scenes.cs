@@ -139,7 +139,7 @@ public class Level_Scene
         tiles.FirstOrDefault(t => (int)t.transform.position.x == (int)x && (int)t.transform.position.y == (int)y)
             ?.GetComponent<SpriteRenderer>().sprite.name[0] ?? '.';
 
-    // The field from row 14 down to its lowest tile, the preview, the texts and the open panels.
+    // The field from row 14 down to its lowest tile, the preview, the texts, the open panels and the background.
     public string Show()
     {
         StringBuilder text = new StringBuilder();
@@ -149,7 +149,7 @@ public class Level_Scene
             text.AppendLine($"{y,2} {string.Concat(Enumerable.Range(1, 16).Select(x => Colour(tiles, x, y)))}");
         text.AppendLine($"next {Colour(preview, 18.22f, 9.5f)}{Colour(preview, 19.22f, 9.5f)} {Colour(preview, 18.22f, 8.5f)}{Colour(preview, 19.22f, 8.5f)}");
         string[] open = new[] { Audio.Setting_Panel, UI.Win_Panel, UI.Loose_Panel }.Where(p => p.activeSelf).Select(p => p.name).ToArray();
-        text.Append($"score {Score.text} | win text {Level_Win.text} | lose text {Level_Loose.text} | open: {(open.Length == 0 ? "none" : string.Join(", ", open))}");
+        text.Append($"score {Score.text} | win text {Level_Win.text} | lose text {Level_Loose.text} | open: {(open.Length == 0 ? "none" : string.Join(", ", open))} | background {Background.sprite?.name}");
         return text.ToString();
     }
 }
