@@ -352,7 +352,9 @@ public class Level_Field : MonoBehaviour
 
     private void RotateBlock(List<MiniBlock> block) //вращения блоков
     {
-        if (Input.GetKeyDown("z") || Input.GetKeyDown("up"))
+        // While a spawn is pending there is no falling piece: block is still empty, or it is the
+        // piece that has just locked and may have been partly cleared.
+        if (!_spawn_Block && (Input.GetKeyDown("z") || Input.GetKeyDown("up")))
         {
             Debug.Log("Rotate Block");
             // Indices 0,1,3,2 follow the tiles in cyclic order around the square (see

@@ -53,10 +53,12 @@ public class LevelTests : IDisposable
         Scene_Setup.Get<List<MiniBlock>>(scene.Field, "miniBlocks").Add(tile);
     }
 
-    static void Drop(Level_Scene scene)
+    // A key given is pressed once the piece has locked, before the next one enters.
+    static void Drop(Level_Scene scene, string key = "wait 0")
     {
         List<MiniBlock> piece = Piece(scene);
         for (int i = 0; i < 60 && piece[0].moveEnable; i++) scene.Command("down");
+        scene.Command(key);
         scene.Command("wait 0.25");
     }
 
@@ -84,7 +86,15 @@ public class LevelTests : IDisposable
     [Fact]
     public void A_piece_moves_turns_falls_and_locks_then_the_preview_enters()
     {
-        Level_Scene scene = Begin(new Level_Scene());
+        TextWriter output = Console.Out, log = new StringWriter();
+        Console.SetOut(log);
+        Level_Scene scene = new Level_Scene();
+        Engine.Step();
+        scene.Command("z");     // before the first piece is in
+        Console.SetOut(output);
+        Assert.DoesNotContain("Exception", log.ToString());
+
+        Begin(scene);
         List<MiniBlock> piece = Paint(scene);
 
         scene.Command("left 4");
@@ -100,8 +110,8 @@ public class LevelTests : IDisposable
 
         scene.FX[2].clip = null;
         List<MiniBlock> preview = scene.Tiles(preview: true);
-        Drop(scene);
-        Assert.Equal(Square(7, 1), Cells(piece));
+        Drop(scene, "z");
+        Assert.Equal(new[] { (7f, 2f), (8f, 2f), (7f, 1f), (8f, 1f) }, piece.Select(t => (t.transform.position.x, t.transform.position.y)));
         Assert.All(piece, t => Assert.False(t.moveEnable));
         Assert.Equal("Fall", scene.FX[2].clip.name);
         Assert.Equal(Square(8, 13), Cells(preview));
