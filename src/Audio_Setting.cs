@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class Audio_Setting : MonoBehaviour
 {
-    public static Audio_Setting Instatnce;
+    public static Audio_Setting Instance;
 
     [SerializeField] private Level_Machine _level_Machine;
 
@@ -24,7 +24,7 @@ public class Audio_Setting : MonoBehaviour
 
     private void Awake()
     {
-        Instatnce = this;
+        Instance = this;
     }
 
     public void Button_Setting_Level(bool status)

@@ -21,7 +21,7 @@ public class Level : MonoBehaviour
 
     void Start()
     {
-        _audio_Setting = Audio_Setting.Instatnce;
+        _audio_Setting = Audio_Setting.Instance;
         _fade_Screen = Fade_Screen.Instance;
         Load_Level();
     }

@@ -48,7 +48,7 @@ public class Level_Field : MonoBehaviour
     void Start()
     {
         _level_UI = Level_UI.Instance;
-        _audio_Setting = Audio_Setting.Instatnce;
+        _audio_Setting = Audio_Setting.Instance;
 
         blocks = new List<List<MiniBlock>>();
         miniBlocks = new List<MiniBlock>();

@@ -72,7 +72,7 @@ public class Level_UI : MonoBehaviour
 
     private void Start()
     {
-        _audio_Setting = Audio_Setting.Instatnce;
+        _audio_Setting = Audio_Setting.Instance;
     }
 
     private void Show_Panel_Win()
