@@ -42,7 +42,7 @@ public class Level : MonoBehaviour
                 _level_UI.Win_Panel.SetActive(false);
             if (_level_UI.Loose_Panel.activeSelf)
                 _level_UI.Loose_Panel.SetActive(false);
-            _level_UI.Add_Score = 0;
+            _level_UI.Score = 0;
             _level_UI.Animator_FadeOut.SetTrigger("Fade");
             _audio_Setting.Play_Music_Sound(_scene_Machine.Music_Count, true, false);
             _level_Field = Instantiate(_pref_level_Field, transform) as Level_Field;

@@ -654,7 +654,7 @@ public class Level_Field : MonoBehaviour
         {
             // Each removed tile adds one point. Reaching the goal opens the win panel from inside
             // the setter.
-            _level_UI.Add_Score = _level_UI.Add_Score +1;
+            _level_UI.Score = _level_UI.Score +1;
 
             ParticleSystem effect = Instantiate(miniToDelList[i].Effect_Destroy);
             effect.transform.position = miniToDelList[i].transform.position;

@@ -44,7 +44,7 @@ public class Level_UI : MonoBehaviour
     /// Setting the score also checks the goal. At or above Destroy_block it opens the win panel
     /// once; the activeSelf check stops it from opening again.
     /// </summary>
-    public int Add_Score
+    public int Score
     {
         get{return _score;}
         set{
