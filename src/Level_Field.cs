@@ -25,7 +25,7 @@ public class Level_Field : MonoBehaviour
     private bool pause;
 
     private float currentTime;
-    private float currentTime1;
+    private float currentMoveTime;
     public float fallSpeed = 1.0f;
     public float fallSpeed1 = 0.1f;
     public int colorCount = 4;
@@ -108,17 +108,17 @@ public class Level_Field : MonoBehaviour
 
     private void CheckMoveBlockToRight(List<MiniBlock> block)
     {
-        // currentTime1 is shared by the right, left and down moves. The 0.05 s gate caps sideways
-        // moves at about 20 cells per second.
-        currentTime1 += Time.deltaTime;
-        if (currentTime1 > 0.05f)
+        // currentMoveTime is shared by the right, left and down moves. The 0.05 s gate caps
+        // sideways moves at about 20 cells per second.
+        currentMoveTime += Time.deltaTime;
+        if (currentMoveTime > 0.05f)
         {
             if (CheckRightPosition(block))
             {
                 MoveBlockToRight(block);
             }
 
-            currentTime1 = 0;
+            currentMoveTime = 0;
         }
     }
     private bool CheckRightPosition(List<MiniBlock> block)
@@ -173,15 +173,15 @@ public class Level_Field : MonoBehaviour
 
     private void CheckMoveBlockToLeft(List<MiniBlock> block)
     {
-        currentTime1 += Time.deltaTime;
-        if (currentTime1 > 0.05f)
+        currentMoveTime += Time.deltaTime;
+        if (currentMoveTime > 0.05f)
         {
             if (CheckLeftPosition(block))
             {
                 MoveBlockToLeft(block);
             }
 
-            currentTime1 = 0;
+            currentMoveTime = 0;
         }
     }
     private bool CheckLeftPosition(List<MiniBlock> block)
@@ -236,10 +236,10 @@ public class Level_Field : MonoBehaviour
 
     private void CheckMoveBlockToDown(List<MiniBlock> block)
     {
-        currentTime1 += Time.deltaTime;
+        currentMoveTime += Time.deltaTime;
         // The down key steps every 0.005 s, or about every frame, by half a cell. A piece that
         // cannot move further is locked immediately.
-        if (currentTime1 > 0.005f)
+        if (currentMoveTime > 0.005f)
         {
             if (CheckDownPosition(block))
             {
@@ -262,7 +262,7 @@ public class Level_Field : MonoBehaviour
                 CreateRandBlock();
             }
 
-            currentTime1 = 0;
+            currentMoveTime = 0;
         }
     }
 
