@@ -414,38 +414,18 @@ public class Level_Field : MonoBehaviour
 
     private void PutNextRandBlockInField(List<MiniBlock> setBlock)
     {
-        Vector3 vec1 = setBlock[0].transform.position;
-        Vector3 vec2 = setBlock[1].transform.position;
-        Vector3 vec3 = setBlock[2].transform.position;
-        Vector3 vec4 = setBlock[3].transform.position;
-
-        Vector3 star = SearchStartPosition();
+        Vector3 start = SearchStartPosition();
 
         // Vector3.zero is the no-space sentinel from SearchStartPosition; the field never uses x =
         // 0.
-        if (star != Vector3.zero)
+        if (start != Vector3.zero)
         {
             // Layout: [0] bottom-left, [1] top-left, [2] bottom-right, [3] top-right. RotateBlock
             // depends on this order.
-            vec1.x = star.x;
-            vec1.y = star.y;
-            vec1.z = star.z;
-            setBlock[0].transform.position = vec1;
-
-            vec2.x = star.x;
-            vec2.y = star.y + 1;
-            vec2.z = star.z;
-            setBlock[1].transform.position = vec2;
-
-            vec3.x = star.x + 1;
-            vec3.y = star.y;
-            vec3.z = star.z;
-            setBlock[2].transform.position = vec3;
-
-            vec4.x = star.x + 1;
-            vec4.y = star.y + 1;
-            vec4.z = star.z;
-            setBlock[3].transform.position = vec4;
+            setBlock[0].transform.position = start;
+            setBlock[1].transform.position = new Vector3(start.x, start.y + 1, start.z);
+            setBlock[2].transform.position = new Vector3(start.x + 1, start.y, start.z);
+            setBlock[3].transform.position = new Vector3(start.x + 1, start.y + 1, start.z);
 
             // Tiles join miniBlocks only on entering the field, so the preview never takes part in
             // collision or clear checks.
