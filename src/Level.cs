@@ -45,7 +45,7 @@ public class Level : MonoBehaviour
             _level_UI.Score = 0;
             _level_UI.Animator_FadeOut.SetTrigger("Fade");
             _audio_Setting.Play_Music_Sound(_scene_Machine.Music_Count, true, false);
-            _level_Field = Instantiate(_pref_level_Field, transform) as Level_Field;
+            _level_Field = Instantiate(_pref_level_Field, transform);
             _level_Field.fallSpeed = _fall_Speed;
 
             if (_scene_Machine.Level < 50)
@@ -71,7 +71,7 @@ public class Level : MonoBehaviour
 
         // The completion flag is kept per profile, e.g. profile 2 sets key Cub2.
         if (_scene_Machine.Level >= 201)
-            Save_Load.SetInt("Cub" + (Save_Load.GetInt("CurrentProfile")), 1);
+            Save_Load.SetInt("Cub" + Save_Load.GetInt("CurrentProfile"), 1);
     }
 
     IEnumerator Load_Main_Menu_Delay()
