@@ -542,9 +542,7 @@ public class Level_Field : MonoBehaviour
 
                             // The square grows into every touching tile of the same colour, and
                             // all of them count toward the score.
-                            List<MiniBlock> _miniToDelList =  SearchNearMiniToDel(miniToDelList);
-
-                            DestroyMini(_miniToDelList);
+                            DestroyMini(SearchNearMiniToDel(miniToDelList));
 
                             // After a clear, tiles above fall and the field is searched again.
                             // This recursion repeats until no square remains.
@@ -704,7 +702,7 @@ public class Level_Field : MonoBehaviour
 
         if (count == 4)
         {
-            status = false; ;
+            status = false;
         }
         else
         {
@@ -789,8 +787,6 @@ public class Level_Field : MonoBehaviour
 
     private MiniBlock SearchMini(float x, float y)
     {
-        MiniBlock mini = null;
-
         for (int i = 0; i < miniBlocks.Count; i++)
         {
             MiniBlock mini_1 = miniBlocks[i];
@@ -802,12 +798,10 @@ public class Level_Field : MonoBehaviour
             }
         }
 
-        return mini;
+        return null;
     }
     private MiniBlock SearchMini(Sprite sprite,float x, float y)
     {
-        MiniBlock mini = null;
-
         for (int i = 0; i < miniBlocks.Count; i++)
         {
             MiniBlock mini_1 = miniBlocks[i];
@@ -818,7 +812,7 @@ public class Level_Field : MonoBehaviour
             }
         }
 
-        return mini;
+        return null;
     }
 
     private void LoseLevel()
@@ -856,7 +850,7 @@ public class Level_Field : MonoBehaviour
     {
         List<MiniBlock> fullList = new List<MiniBlock>();
 
-        bool concidence = false;
+        bool coincidence = false;
 
         for (int i = 0; i < block.Count; i++)
         {
@@ -878,26 +872,26 @@ public class Level_Field : MonoBehaviour
             if (miniblock_2 != null && !fullList.Contains(miniblock_2))
             {
                 fullList.Add(miniblock_2);
-                concidence = true;
+                coincidence = true;
             }
             if (miniblock_1 != null && !fullList.Contains(miniblock_1))
             {
                 fullList.Add(miniblock_1);
-                concidence = true;
+                coincidence = true;
             }
             if (miniblock_3 != null && !fullList.Contains(miniblock_3))
             {
                 fullList.Add(miniblock_3);
-                concidence = true;
+                coincidence = true;
             }
             if (miniblock_4 != null && !fullList.Contains(miniblock_4))
             {
                 fullList.Add(miniblock_4);
-                concidence = true;
+                coincidence = true;
             }
         }
 
-        if (concidence)
+        if (coincidence)
         {
             SearchNearMiniToDel(fullList);
         }
