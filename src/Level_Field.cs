@@ -504,7 +504,7 @@ public class Level_Field : MonoBehaviour
     {
         // Sorting bottom-to-top, then left-to-right, makes each tile the bottom-left corner of any
         // square it can start. The search then walks up, right, down and left.
-        SortMiniX();
+        SortMiniBlocks();
 
         for (int i = 0; i < miniBlocks.Count; i++)
         {
@@ -607,7 +607,7 @@ public class Level_Field : MonoBehaviour
         }
     }
 
-    private void SortMiniX()
+    private void SortMiniBlocks()
     {
         // Sorting by y then x; see CheckFieldToEraseMiniBlock for why this order matters.
         var sortList = miniBlocks.OrderBy(miniBlock => miniBlock.transform.position.y).ThenBy(miniBlock => miniBlock.transform.position.x);
